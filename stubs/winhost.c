@@ -1,0 +1,48 @@
+/* Stand-in for the Windows host, not Windows itself: the few DwmApi and User32 entries that
+ * GlassLib calls, and the Windows release, so that Flip3DApp runs on Linux. Built by the Makefile
+ * as libDwmApi.so and libUser32.so; loaded with LD_PRELOAD it also stands in for the release. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <sys/utsname.h>
+
+#define S_OK 0
+#define IDOK 1
+
+/* .NET hands the strings over as UTF-8; the dialog is written to standard output. */
+int MessageBox(void *hWnd, const char *text, const char *caption, unsigned int type)
+{
+    printf("%s\n%s\n", caption, text);
+    fflush(stdout);
+    return IDOK;
+}
+
+/* Composition is on unless DWM_COMPOSITION=0 is set. */
+int DwmIsCompositionEnabled(int *pfEnabled)
+{
+    const char *setting = getenv("DWM_COMPOSITION");
+    *pfEnabled = !(setting && strcmp(setting, "0") == 0);
+    return S_OK;
+}
+
+/* GlassLib imports Flip 3D by ordinal; on Linux .NET looks the ordinal up as the symbol "#105". */
+int DwmpStartFlip3D(void) __asm__("\"#105\"");
+int DwmpStartFlip3D(void)
+{
+    printf("Flip 3D started\n");
+    fflush(stdout);
+    return S_OK;
+}
+
+/* Environment.OSVersion reads the release from uname(): WINDOWS_VERSION, when set, stands in for it. */
+int uname(struct utsname *buf)
+{
+    int (*real_uname)(struct utsname *) = (int (*)(struct utsname *))dlsym(RTLD_NEXT, "uname");
+    int result = real_uname(buf);
+    const char *version = getenv("WINDOWS_VERSION");
+    if (result == 0 && version)
+        snprintf(buf->release, sizeof buf->release, "%s", version);
+    return result;
+}
