@@ -9,6 +9,7 @@
 #include <sys/utsname.h>
 
 #define S_OK 0
+#define E_FAIL ((int)0x80004005)
 #define IDOK 1
 
 /* .NET hands the strings over as UTF-8; the dialog is written to standard output. */
@@ -27,10 +28,14 @@ int DwmIsCompositionEnabled(int *pfEnabled)
     return S_OK;
 }
 
-/* GlassLib imports Flip 3D by ordinal; on Linux .NET looks the ordinal up as the symbol "#105". */
+/* GlassLib imports Flip 3D by ordinal; on Linux .NET looks the ordinal up as the symbol "#105".
+ * It fails with E_FAIL when DWM_FLIP3D=0 is set. */
 int DwmpStartFlip3D(void) __asm__("\"#105\"");
 int DwmpStartFlip3D(void)
 {
+    const char *setting = getenv("DWM_FLIP3D");
+    if (setting && strcmp(setting, "0") == 0)
+        return E_FAIL;
     printf("Flip 3D started\n");
     fflush(stdout);
     return S_OK;

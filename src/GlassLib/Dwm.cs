@@ -84,11 +84,11 @@ namespace GlassLib
                 // With composition off, the method does nothing and shows no dialog.
                 if (IsCompositionEnabled())
                 {
-                    // Catches load or entry-point exceptions from the native call and shows them
-                    // as a warning dialog instead of letting the process crash.
+                    // Catches load or entry-point exceptions and failed HRESULTs from the native call
+                    // and shows them as a warning dialog instead of letting the process crash.
                     try
                     {
-                        DwmpStartFlip3D();
+                        HR(DwmpStartFlip3D());
                     }
                     catch (Exception e)
                     {

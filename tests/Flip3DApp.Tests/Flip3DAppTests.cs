@@ -8,7 +8,7 @@ namespace Flip3DApp.Tests
     // Runs the built Flip3DApp as a child process on the Windows host stand-in (stubs/).
     public class Flip3DAppTests
     {
-        private static string Run(string windowsVersion, string composition = null)
+        private static string Run(string windowsVersion, string composition = null, string flip3D = null)
         {
             string dir = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "stubs", "libDwmApi.so")))
@@ -23,6 +23,7 @@ namespace Flip3DApp.Tests
             start.Environment["LD_PRELOAD"] = Path.Combine(stubs, "libDwmApi.so");
             start.Environment["WINDOWS_VERSION"] = windowsVersion;
             start.Environment["DWM_COMPOSITION"] = composition;
+            start.Environment["DWM_FLIP3D"] = flip3D;
 
             using var process = Process.Start(start);
             string output = process.StandardOutput.ReadToEnd();
@@ -35,6 +36,12 @@ namespace Flip3DApp.Tests
         public void StartsFlip3DOnVistaWithComposition()
         {
             Assert.Equal("Flip 3D started\n", Run("6.1.7601"));
+        }
+
+        [Fact]
+        public void ShowsWarningWhenFlip3DFails()
+        {
+            Assert.StartsWith("Flip3D App\nCould not invoke Flip 3D: ", Run("6.1.7601", flip3D: "0"));
         }
 
         [Fact]
