@@ -58,7 +58,7 @@ namespace GlassLib
             System.Version version = Environment.OSVersion.Version;
             // Requires major version 6 or later and build 5365 or later. For example, 6.1.7601
             // passes and 5.1.2600 fails.
-            return (version.Major >= 6 && version.Minor >= 0 && !(version.Build < 5365));
+            return (version.Major >= 6 && version.Minor >= 0 && version.Build >= 5365);
         }
 
         /// <summary>
