@@ -20,11 +20,17 @@ int MessageBox(void *hWnd, const char *text, const char *caption, unsigned int t
     return IDOK;
 }
 
+/* True when the environment variable is set to 0. */
+static int switched_off(const char *name)
+{
+    const char *setting = getenv(name);
+    return setting && strcmp(setting, "0") == 0;
+}
+
 /* Composition is on unless DWM_COMPOSITION=0 is set. */
 int DwmIsCompositionEnabled(int *pfEnabled)
 {
-    const char *setting = getenv("DWM_COMPOSITION");
-    *pfEnabled = !(setting && strcmp(setting, "0") == 0);
+    *pfEnabled = !switched_off("DWM_COMPOSITION");
     return S_OK;
 }
 
@@ -33,8 +39,7 @@ int DwmIsCompositionEnabled(int *pfEnabled)
 int DwmpStartFlip3D(void) __asm__("\"#105\"");
 int DwmpStartFlip3D(void)
 {
-    const char *setting = getenv("DWM_FLIP3D");
-    if (setting && strcmp(setting, "0") == 0)
+    if (switched_off("DWM_FLIP3D"))
         return E_FAIL;
     printf("Flip 3D started\n");
     fflush(stdout);
